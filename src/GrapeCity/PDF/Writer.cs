@@ -375,13 +375,13 @@ namespace GrapeCity.PDF
 				if ( this.m_Security != null )
 				{
 					// Text that does not round-trip through ASCII, or has its own encoding, is
-					// re-encoded with a little-endian byte-order mark before encryption.
+					// re-encoded as UTF-16BE with its byte-order mark before encryption.
 					if (!str.Equals(obj.Value) || obj.Encoding != null)
 					{
-						coder = (obj.Encoding != null)? obj.Encoding : Encoding.Unicode;
+						coder = Encoding.BigEndianUnicode;
         
 						ArrayList ulist = new ArrayList();
-						ulist.AddRange(new byte[]{0xFF, 0xFE});
+						ulist.AddRange(new byte[]{0xFE, 0xFF});
 						ulist.AddRange(coder.GetBytes(obj.Value));
 						b = (byte[])ulist.ToArray(typeof(byte));
 					}

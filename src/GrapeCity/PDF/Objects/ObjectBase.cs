@@ -194,7 +194,7 @@ namespace GrapeCity.PDF.Objects
 			/// コンストラクタ
 			/// </summary>
 			/// <param name="vals">値</param>
-			public ArrayObject( object[] vals )
+			public ArrayObject( params object[] vals )
 			{
 				this.m_Values.AddRange(vals);
 			}

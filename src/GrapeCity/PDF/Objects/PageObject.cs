@@ -22,7 +22,7 @@ namespace GrapeCity.PDF.Objects
 
         public override void Dispose()
         {
-            Dictionary.Clear();
+            if (Dictionary != null) Dictionary.Clear();
             Dictionary = null;
         }
 

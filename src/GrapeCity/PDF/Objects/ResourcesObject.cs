@@ -5,6 +5,8 @@ using System.ComponentModel;
 
 namespace GrapeCity.PDF.Objects
 {
+    using Font = System.Drawing.Font;
+
     /// <summary>リソースオブジェクト</summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class ResourcesObject : PDFObject

@@ -8,7 +8,7 @@ namespace GrapeCity.PDF.Drawing.EMF
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class Reader
 	{
-		public static Document Read(Stream strm, Type[] targetRecords)
+		public static Document Read(Stream strm, params Type[] targetRecords)
 		{
 			Document doc = new Document();
 			byte[] buf = new byte[4096];

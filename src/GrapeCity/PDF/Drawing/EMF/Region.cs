@@ -8,6 +8,8 @@ using System.ComponentModel;
 
 namespace GrapeCity.PDF.Drawing.EMF
 {
+	using Graphics = System.Drawing.Graphics;
+
 	/// <summary>
 	/// Regionクラスから、クリッピングパスを生成する場合に用います。
 	/// </summary>

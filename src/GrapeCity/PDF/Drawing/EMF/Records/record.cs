@@ -4,6 +4,9 @@ using System.Drawing;
 
 namespace GrapeCity.PDF.Drawing.EMF.Records
 {
+	using Font = System.Drawing.Font;
+	using Graphics = System.Drawing.Graphics;
+
 	/// <summary>
 	/// Marks the int or uint field whose value also becomes the record's ObjectID.
 	/// </summary>
@@ -234,6 +237,12 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 		public uint nCount;
 		public uint nRgnSize;
 		public uint rcBound;
+	}
+
+	[System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never )]
+	public class RGNDATA : Record
+	{
+		public RGNDATAHEADER rdh;
 	}
 
 	[System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never )]
