@@ -547,7 +547,7 @@ namespace GrapeCity.PDF.Objects
                     // Entries are keyed by character, but two characters can share the same code
                     // in the high 16 bits; only one of each pair is kept so the width array and
                     // maps never list a code twice.
-                    int val = (int)(uint)m_UseChars[key] >> 16;
+                    int val = (int)((uint)m_UseChars[key] >> 16);
                     object o = ht[val];
                     if (o != null) {
                         m_UseChars.Remove((uint)o);
@@ -569,11 +569,12 @@ namespace GrapeCity.PDF.Objects
 
                 int index = 0;
 				foreach(uint key in keys)
-					glyphIdxs[index++] = (int)(uint)m_UseChars[key] >> 16;
+					glyphIdxs[index++] = (int)((uint)m_UseChars[key] >> 16);
 
 				if(m_Embed)
 					m_ToUnicode.Commit(keys, glyphIdxs);
-				m_CIDFontType2.Commit(keys, glyphIdxs,CurrebtOrdering);
+				// An embedded font's codes are its CIDs (Identity), whatever its ordering.
+				m_CIDFontType2.Commit(keys, glyphIdxs, m_Embed ? (OrderingType)0 : CurrebtOrdering);
 			}
 		}
 		#endregion
@@ -629,7 +630,7 @@ namespace GrapeCity.PDF.Objects
 				if(fontno != -1)
 					m_UseChars.Add(c, (uint)((fontno << 16) | gidx));
 			}else{
-				fontno = (int)(uint)ret >> 16;
+				fontno = (int)((uint)ret >> 16);
 				// A cached entry packs the font number into the high 16 bits and the glyph index
 				// into the low 16 bits, so both must stay below 0x10000; on a miss the same
 				// packing is stored after the descriptor lookup.
