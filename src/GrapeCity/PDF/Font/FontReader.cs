@@ -297,7 +297,9 @@ namespace GrapeCity.PDF.Font
 			}
 			if (m_CodePage == null)
 				m_CodePage = new int[0];
-			if (head == null || hhea == null || hmtx == null || cmap == null || loca == null)
+			if (cmap == null)
+				cmap = new CmapTable();
+			if (head == null || hhea == null || hmtx == null || loca == null)
 				throw new PDFException("The font \"" + m_FontName + "\" is not a TrueType font.");
 		}
 		#endregion
