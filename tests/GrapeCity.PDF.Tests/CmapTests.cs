@@ -17,12 +17,16 @@ public class CmapTests
 	{
 		Document doc = new Document();
 		Font font = new Font("DejaVu Sans", 12);
-		doc.Pages.CreatePage().GetGraphics().DrawString("日本語 한국어 中文", font, Brushes.Black, 10, 10);
+		var g = doc.Pages.CreatePage().GetGraphics();
+		g.DrawString("日本語 한국어 中文", font, Brushes.Black, 10, 10);
+		// The fallback font's own text, embedded too, with its widths: 1000 units an ideograph.
+		g.DrawString("文字", new Font("WenQuanYi Zen Hei", 10), Brushes.Black, 10, 40);
 		byte[] pdf = Pdf.Write(doc);
 
 		string fonts = Pdf.Run("pdffonts", "{0}", pdf);
 		Assert.Matches(@"WenQuanYiZenHei +CID TrueType +Identity-H +yes", fonts);
-		Assert.Equal("日本語 한국어 中文", Pdf.Run("pdftotext", "{0} -", pdf).Trim());
+		Assert.Equal("日本語 한국어 中文\n文字", Pdf.Run("pdftotext", "{0} -", pdf).Trim());
+		Assert.Matches("xMin=\"10.0+\" yMin=\"40.0+\" xMax=\"30.0+\" [^>]*>文字<", Pdf.Run("pdftotext", "-bbox {0} -", pdf));
 	}
 
 	[Fact]

@@ -80,6 +80,8 @@ public class DocumentTests
 		Pdf.Run("pdfinfo", "{0}", pdf, 1);
 		string info = Pdf.Run("pdfinfo", "-upw user {0}", pdf);
 		Assert.Contains("Title:           Secret Tïtle", info);
+		// A text string in UTF-16 is big-endian, after FE FF.
+		Assert.Contains("/Title <feff0053006500630072006500740020005400ef0074006c0065>", Pdf.Run("qpdf", "--password=user --decrypt --qdf {0} -", pdf));
 		Assert.Contains("print:no copy:no change:yes addNotes:yes algorithm:RC4", info);
 		Assert.Equal("secret\n\n\f", Pdf.Run("pdftotext", "-upw user {0} -", pdf));
 	}
