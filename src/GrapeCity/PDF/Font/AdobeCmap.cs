@@ -113,9 +113,8 @@ namespace GrapeCity.PDF.Font
         /// </summary>
         internal abstract class AdobeCmapBase
         {
-            private int[] m_Starts;
-            private int[] m_Ends;
-            private int[] m_Cids;
+            // The ranges, looked up as a cmap's groups: start, end and the CID of start.
+            private CmapTable m_Table = new CmapTable();
 
             protected AdobeCmapBase()
             {
@@ -127,16 +126,16 @@ namespace GrapeCity.PDF.Font
                     string[] items = line.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     if (items.Length < 2 || !items[0].StartsWith("<"))
                         continue;
-                    int start = int.Parse(items[0].Trim('<', '>'), NumberStyles.HexNumber);
+                    uint start = uint.Parse(items[0].Trim('<', '>'), NumberStyles.HexNumber);
                     starts.Add(start);
-                    ends.Add(items.Length > 2 ? int.Parse(items[1].Trim('<', '>'), NumberStyles.HexNumber) : start);
+                    ends.Add(items.Length > 2 ? uint.Parse(items[1].Trim('<', '>'), NumberStyles.HexNumber) : start);
                     cids.Add(int.Parse(items[items.Length - 1]));
                 }
-                m_Starts = (int[])starts.ToArray(typeof(int));
-                m_Ends = (int[])ends.ToArray(typeof(int));
-                m_Cids = (int[])cids.ToArray(typeof(int));
-                Array.Sort((int[])m_Starts.Clone(), m_Ends);
-                Array.Sort(m_Starts, m_Cids);
+                m_Table.m_Starts = (uint[])starts.ToArray(typeof(uint));
+                m_Table.m_Ends = (uint[])ends.ToArray(typeof(uint));
+                m_Table.m_Deltas = (int[])cids.ToArray(typeof(int));
+                Array.Sort((uint[])m_Table.m_Starts.Clone(), m_Table.m_Ends);
+                Array.Sort(m_Table.m_Starts, m_Table.m_Deltas);
             }
 
             /// <summary>
@@ -144,18 +143,7 @@ namespace GrapeCity.PDF.Font
             /// </summary>
             internal int GetCode(UInt16 code)
             {
-                int lo = 0, hi = m_Starts.Length - 1;
-                while (lo <= hi)
-                {
-                    int mid = (lo + hi) / 2;
-                    if (code < m_Starts[mid])
-                        hi = mid - 1;
-                    else if (code > m_Ends[mid])
-                        lo = mid + 1;
-                    else
-                        return m_Cids[mid] + code - m_Starts[mid];
-                }
-                return 0;
+                return Math.Max(0, m_Table.GetGlyphIndex(code));
             }
         }
 

@@ -139,7 +139,6 @@ namespace GrapeCity.PDF.Font
 		private FontReader m_Parent;
 		private FileStream m_Stream;
 		private Hashtable m_Tables;
-		private int m_NumGlyphs;
 
 		public HeadTable head;
 		public HheaTable hhea;
@@ -184,11 +183,6 @@ namespace GrapeCity.PDF.Font
 		{
 			get { return m_CodePage; }
 		}
-
-		internal int NumGlyphs
-		{
-			get { return m_NumGlyphs; }
-		}
 		#endregion
 
 		#region Load
@@ -228,14 +222,14 @@ namespace GrapeCity.PDF.Font
 			}
 
 			b = ReadTable("maxp");
-			m_NumGlyphs = (b != null ? U16(b, 4) : 0);
+			int numGlyphs = (b != null ? U16(b, 4) : 0);
 
 			b = ReadTable("hmtx");
 			if (b != null && numberOfHMetrics > 0)
 			{
 				// Glyphs past numberOfHMetrics share the last advance.
 				hmtx = new HmtxTable();
-				hmtx.m_Widths = new int[Math.Max(m_NumGlyphs, numberOfHMetrics)];
+				hmtx.m_Widths = new int[Math.Max(numGlyphs, numberOfHMetrics)];
 				for (int i = 0; i < hmtx.m_Widths.Length; i++)
 					hmtx.m_Widths[i] = U16(b, Math.Min(i, numberOfHMetrics - 1) * 4);
 			}
@@ -244,8 +238,8 @@ namespace GrapeCity.PDF.Font
 			if (b != null)
 			{
 				loca = new LocaTable();
-				loca.m_Offsets = new int[m_NumGlyphs + 1];
-				for (int i = 0; i <= m_NumGlyphs; i++)
+				loca.m_Offsets = new int[numGlyphs + 1];
+				for (int i = 0; i <= numGlyphs; i++)
 					loca.m_Offsets[i] = (indexToLocFormat == 0 ? U16(b, i * 2) * 2 : (int)U32(b, i * 4));
 			}
 
