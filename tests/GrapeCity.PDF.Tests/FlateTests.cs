@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using Xunit;
 using GrapeCity.PDF;
 using GrapeCity.PDF.Objects;
@@ -49,5 +51,28 @@ public class FlateTests
 		Pdf.Stream fontFile = streams.Single(s => Pdf.Text(s.Decoded()).StartsWith("\0\u0001\0\0"));
 		Assert.Contains("/FlateDecode", fontFile.Dictionary);
 		Assert.True(fontFile.Data.Length < fontFile.Decoded().Length);
+	}
+
+	[Fact]
+	public void DeflatedStreamKeepsItsEnd()
+	{
+		// 100 white rows, then 1,000 rows of noise that do not compress: at the end the
+		// deflater holds back more than one 4,096-byte buffer.
+		Document doc = new Document();
+		Bitmap bitmap = new Bitmap(1024, 1100, PixelFormat.Format24bppRgb);
+		BitmapData data = bitmap.LockBits(new Rectangle(0, 0, 1024, 1100), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+		byte[] pixels = new byte[data.Stride * 1100];
+		new Random(1).NextBytes(pixels);
+		for (int i = 0; i < data.Stride * 100; i++)
+			pixels[i] = 0xFF;
+		Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+		bitmap.UnlockBits(data);
+		doc.Pages.CreatePage().GetGraphics().DrawImage(bitmap, 0, 0, 1024, 1100);
+
+		Pdf.Stream image = Pdf.Streams(Pdf.Write(doc)).Single(s => s.Dictionary.Contains("/Subtype /Image"));
+		Assert.Contains("/FlateDecode", image.Dictionary);
+		byte[] samples = image.Decoded();
+		Assert.Equal(1024 * 1100 * 3, samples.Length);
+		Assert.Equal(bitmap.GetPixel(1023, 1099).B, samples[samples.Length - 1]);
 	}
 }

@@ -65,6 +65,27 @@ public class GraphicsTests
 	}
 
 	[Fact]
+	public void EncryptedIndexedImageKeepsItsColours()
+	{
+		Document doc = new Document();
+		doc.Security.UserPassword = "user";
+		Bitmap ellipse = new Bitmap(60, 40);
+		using (Graphics g = Graphics.FromImage(ellipse))
+		{
+			g.Clear(Color.White);
+			g.FillEllipse(Brushes.Red, 0, 0, 60, 40);
+		}
+		Bitmap gif = (Bitmap)Saved(ellipse, ImageFormat.Gif);
+		doc.Pages.CreatePage().GetGraphics().DrawImage(gif, 10, 10, 60, 40);
+		byte[] pdf = Pdf.Write(doc);
+
+		Pdf.Run("qpdf", "--password=user --check {0}", pdf);
+		Bitmap page = Pdf.Render(pdf, "-upw user");
+		Assert.Equal(gif.GetPixel(30, 20).ToArgb(), page.GetPixel(40, 30).ToArgb());
+		Assert.Equal(gif.GetPixel(1, 1).ToArgb(), page.GetPixel(11, 11).ToArgb());
+	}
+
+	[Fact]
 	public void RectanglesAreFilled()
 	{
 		Document doc = new Document();

@@ -89,14 +89,14 @@ static class Pdf
 		}
 	}
 
-	// The page rendered at 72 dpi, one pixel a point.
-	public static System.Drawing.Bitmap Render(byte[] pdf)
+	// The page rendered at 72 dpi, one pixel a point; options such as "-upw user" go to pdftoppm.
+	public static System.Drawing.Bitmap Render(byte[] pdf, string options = "")
 	{
 		string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 		Directory.CreateDirectory(dir);
 		try
 		{
-			Run("pdftoppm", "-r 72 -png -singlefile {0} \"" + Path.Combine(dir, "page") + "\"", pdf);
+			Run("pdftoppm", options + " -r 72 -png -singlefile {0} \"" + Path.Combine(dir, "page") + "\"", pdf);
 			using (System.Drawing.Image image = System.Drawing.Image.FromFile(Path.Combine(dir, "page.png")))
 				return new System.Drawing.Bitmap(image);
 		}

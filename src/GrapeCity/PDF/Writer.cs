@@ -145,7 +145,7 @@ namespace GrapeCity.PDF
 					}
 					else if ( obj is BinaryStreamObject )
 					{
-						writer = new WriterBinaryStreamObject(obj);
+						writer = new WriterBinaryStreamObject(obj,sec);
 					}
 					else if ( obj is StreamObject )
 					{
@@ -509,13 +509,18 @@ namespace GrapeCity.PDF
 								zs.next_out = outbuff;
 								zs.next_out_index = 0;
 					
-								// Once all input is consumed, Z_FINISH emits the final block; a
-								// single 4096-byte buffer is assumed large enough for it.
+								// Once all input is consumed, Z_FINISH gets the whole buffer and is
+								// repeated until it has handed out the final block and the trailer.
 								if( len == 0 )
 								{
+									zs.avail_out = 4096;
 									err = zs.Deflate(JZlib.Z_FINISH);					
 									ms.Write(ConvertToByte(outbuff,0,zs.next_out_index),0,zs.next_out_index);
-									break; 
+									if ( err == JZlib.Z_STREAM_END )
+									{
+										break; 
+									}
+									continue;
 								}
 					
 								// Input is fed in chunks of at most 4096 bytes, matching the
@@ -611,10 +616,12 @@ namespace GrapeCity.PDF
 
 		private class WriterBinaryStreamObject : BinaryStreamObject,IWriter
 		{
+			private SecurityObject m_Security;
 			#region constructor
 
-			public WriterBinaryStreamObject(PDFObject obj)
+			public WriterBinaryStreamObject(PDFObject obj,SecurityObject security)
 			{
+				this.m_Security = security;
 				obj.CloneTo(this);
 			}
 
@@ -628,23 +635,38 @@ namespace GrapeCity.PDF
 				strm.Write(beg,0,beg.Length);
 				
 				// The high index is the palette entry count minus one: 768 bytes give 255.
-				string str = "[/Indexed /DeviceRGB " + (((byte[])this.m_Value).Length / 3 - 1) + " (";
+				string str = "[/Indexed /DeviceRGB " + (((byte[])this.m_Value).Length / 3 - 1) + (this.m_Security != null ? " <" : " (");
 				beg = Encoding.ASCII.GetBytes(str);
 				strm.Write(beg,0,beg.Length);
 
 				byte[] body = (byte[])this.m_Value;
-				for ( int i = 0 ; i < body.Length ; i++ )
+				if ( this.m_Security != null )
 				{
-					// Parentheses and backslash are escaped so the palette bytes stay inside the
-					// literal string.
-					if ( body[i] == 0x28 || body[i] == 0x29 || body[i] == 0x5C )
+					// Encrypted bytes can be any value, so they are written as hex, as every
+					// encrypted string is; the copy leaves the palette itself as it is.
+					body = (byte[])body.Clone();
+					this.m_Security.EncryptData(this.m_Number,body);
+					foreach ( byte v in body )
 					{
-						strm.WriteByte((byte)0x5C);
+						beg = Encoding.ASCII.GetBytes(v.ToString("X2"));
+						strm.Write(beg,0,beg.Length);
 					}
-					strm.WriteByte(body[i]);
+				}
+				else
+				{
+					for ( int i = 0 ; i < body.Length ; i++ )
+					{
+						// Parentheses and backslash are escaped so the palette bytes stay inside the
+						// literal string.
+						if ( body[i] == 0x28 || body[i] == 0x29 || body[i] == 0x5C )
+						{
+							strm.WriteByte((byte)0x5C);
+						}
+						strm.WriteByte(body[i]);
+					}
 				}
 
-				beg = Encoding.ASCII.GetBytes(")]\r\nendobj\r\n");
+				beg = Encoding.ASCII.GetBytes((this.m_Security != null ? ">" : ")") + "]\r\nendobj\r\n");
 				strm.Write(beg,0,beg.Length);
 			}
 
