@@ -109,7 +109,11 @@ public class DocumentTests
 		// A security object with nothing set encrypts nothing.
 		doc = new Document();
 		Assert.False(doc.Security.IsSecure);
-		Assert.DoesNotContain("/Encrypt", Pdf.Text(Pdf.Write(doc)));
+		byte[] pdf = Pdf.Write(doc);
+		Assert.DoesNotContain("/Encrypt", Pdf.Text(pdf));
+		// With no pages, /Kids is an empty array.
+		Assert.Contains("/Kids []", Pdf.Text(pdf));
+		Pdf.Run("qpdf", "--check {0}", pdf);
 	}
 
 	[Fact]

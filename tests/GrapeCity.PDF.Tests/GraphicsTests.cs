@@ -85,6 +85,21 @@ public class GraphicsTests
 		Assert.Equal(gif.GetPixel(1, 1).ToArgb(), page.GetPixel(11, 11).ToArgb());
 	}
 
+	// A palette byte 13 is a carriage return, which a literal string must not hold bare:
+	// qpdf reads a bare one, with the line feed after it, as a single line feed.
+	[Fact]
+	public void PaletteKeepsItsCarriageReturns()
+	{
+		Document doc = new Document();
+		Bitmap indexed = new Bitmap(20, 20, PixelFormat.Format8bppIndexed);
+		ColorPalette palette = indexed.Palette;
+		palette.Entries[0] = Color.FromArgb(13, 10, 200);
+		indexed.Palette = palette;
+		doc.Pages.CreatePage().GetGraphics().DrawImage(indexed, 10, 10, 20, 20);
+
+		Assert.Matches(@"/DeviceRGB\s+255\s+<0d0ac8", Pdf.Run("qpdf", "--qdf {0} -", Pdf.Write(doc)));
+	}
+
 	[Fact]
 	public void RectanglesAreFilled()
 	{

@@ -342,7 +342,7 @@ namespace GrapeCity.PDF
 					first = false;
 					this.BuildByObject(tmp);
 				}
-				this.Write("]");
+				this.Write(first ? "[]" : "]");
 			}
 
 			#endregion
@@ -657,12 +657,13 @@ namespace GrapeCity.PDF
 					for ( int i = 0 ; i < body.Length ; i++ )
 					{
 						// Parentheses and backslash are escaped so the palette bytes stay inside the
-						// literal string.
-						if ( body[i] == 0x28 || body[i] == 0x29 || body[i] == 0x5C )
+						// literal string; a carriage return is written as \r, since readers take a bare
+						// one for a line feed.
+						if ( body[i] == 0x28 || body[i] == 0x29 || body[i] == 0x5C || body[i] == 0x0D )
 						{
 							strm.WriteByte((byte)0x5C);
 						}
-						strm.WriteByte(body[i]);
+						strm.WriteByte(body[i] == 0x0D ? (byte)0x72 : body[i]);
 					}
 				}
 

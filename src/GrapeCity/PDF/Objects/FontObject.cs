@@ -551,6 +551,7 @@ namespace GrapeCity.PDF.Objects
                     object o = ht[val];
                     if (o != null) {
                         m_UseChars.Remove((uint)o);
+                        ht[val] = key;
                     } else {
                         ht.Add(val, key);
                     }
@@ -747,7 +748,7 @@ namespace GrapeCity.PDF.Objects
 									// that code page.
 									if(tmpType != 0 && AdobeCmap.GetCode(c, tmpType) == 0){	// #60025
 										tmpType = 0;
-										f.m_UseChars.Remove(c);
+										f.m_UseChars.Remove(utf32);
 										continue;
 									}
 
@@ -912,7 +913,7 @@ namespace GrapeCity.PDF.Objects
                             string[] names = null;
                             try {
                                 names = (string[])key.GetValue(fn);
-                            } catch (PDFException) { }
+                            } catch (InvalidCastException) { }
                             if (names == null)
                                 continue;
                             ArrayList linkFontNames = new ArrayList();
@@ -933,12 +934,12 @@ namespace GrapeCity.PDF.Objects
                                     String fName = (String)expandFontNames[buf[0]];
                                     if (fName == null) {
                                         try {
-                                            FontReader fontReader = new FontReader(buf[0], null);
-                                            fontReader.Load();
-                                            System.Drawing.Font f = new System.Drawing.Font(fontReader.FullName, 10);
-                                            fName = f.Name;
-                                            f.Dispose();
-                                            fontReader.Dispose();
+                                            using (FontReader fontReader = new FontReader(buf[0], null)) {
+                                                fontReader.Load();
+                                                System.Drawing.Font f = new System.Drawing.Font(fontReader.FullName, 10);
+                                                fName = f.Name;
+                                                f.Dispose();
+                                            }
                                             expandFontNames.Add(buf[0], fName);
                                         } catch (Exception) { }
                                     }
@@ -956,6 +957,7 @@ namespace GrapeCity.PDF.Objects
                                 f.Dispose();
                             } catch (Exception) { }  // 辞書の前方一致が見れないみたいなのでこんなことする
                         }
+                        key.Close();
                     }
                 }
                 // Duplicate names are removed while keeping their first position.

@@ -55,7 +55,7 @@ namespace GrapeCity.PDF.Objects
             set
             {
                 m_CreationDate = value;
-                TimeSpan span = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+                TimeSpan span = TimeZone.CurrentTimeZone.GetUtcOffset(value);
                 Set("CreationDate", "D:" + value.ToString("yyyyMMddHHmmss")
                     + (span.Ticks < 0 ? "-" : "+")
                     + Math.Abs(span.Hours).ToString("00") + "'"

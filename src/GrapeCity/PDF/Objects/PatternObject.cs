@@ -27,14 +27,17 @@ namespace GrapeCity.PDF.Objects
             : this()
         {
             _brush = brush;
+            // Each read of Transform makes a new matrix, so it is read once and disposed.
+            System.Drawing.Drawing2D.Matrix transform = brush.Transform;
             ArrayObject matrix = new ArrayObject(
-                brush.Transform.Elements[0],
-                brush.Transform.Elements[1],
-                brush.Transform.Elements[2],
-                brush.Transform.Elements[3],
-                brush.Transform.Elements[4],
-                brush.Transform.Elements[5]
+                transform.Elements[0],
+                transform.Elements[1],
+                transform.Elements[2],
+                transform.Elements[3],
+                transform.Elements[4],
+                transform.Elements[5]
                 );
+            transform.Dispose();
             DictionaryObject resources = new DictionaryObject();
             DictionaryObject xobject = new DictionaryObject();
             ArrayObject boundingBox = new ArrayObject(0, 0, brushImage.Width, brushImage.Height);

@@ -17,7 +17,7 @@ namespace GrapeCity.PDF.Drawing.EMF
 
 			// Each record starts with a 4-byte type and a 4-byte size that counts those 8 bytes,
 			// so a size of 20 leaves 12 payload bytes.
-			while( strm.Read( buf, 0, 8 ) == 8 )
+			while( ReadFully( strm, buf, 8 ) == 8 )
 			{
 				int type = BitConverter.ToInt32( buf, 0 );
 				int size = BitConverter.ToInt32( buf, 4 ) - 8;
@@ -28,7 +28,8 @@ namespace GrapeCity.PDF.Drawing.EMF
 				if( buf.Length < size )
 					buf = new byte[ size + 4096 ];
 
-				strm.Read( buf, 0, size );
+				if( ReadFully( strm, buf, size ) < size )
+					throw new InvalidDataException( "Invalid EMF record size." );
 
 				// The class is looked up by the RecordType name in Record's namespace; kinds with
 				// no such class are skipped.
@@ -66,6 +67,16 @@ namespace GrapeCity.PDF.Drawing.EMF
 			}
 
 			return doc;
+		}
+
+		// A stream may hand out fewer bytes than asked for, so reading goes on until count
+		// bytes are in or the stream ends; the number read is returned.
+		private static int ReadFully( Stream strm, byte[] buf, int count )
+		{
+			int read = 0, n;
+			while( read < count && ( n = strm.Read( buf, read, count - read ) ) > 0 )
+				read += n;
+			return read;
 		}
 	}
 }

@@ -78,10 +78,10 @@ namespace GrapeCity.PDF.Drawing.EMF
 				g.IntersectClip(paperRect);
 				g.FillRectangle(Brushes.Black , paperRect);
 
-				// The metafile must be disposed before the stream is read, or its records are not
-				// complete in the stream.
-				mf.Dispose();
+				// The recording graphics and then the metafile must be disposed before the stream is
+				// read, or its records are not complete in the stream.
 				g.Dispose();
+				mf.Dispose();
 
 				ms.Seek(0 , SeekOrigin.Begin);
 				Document doc = Reader.Read(

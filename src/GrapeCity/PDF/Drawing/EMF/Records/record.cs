@@ -23,9 +23,9 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 		private IDocument m_Document;
 
 		/// <summary>
-		/// Only drops the document reference; nothing else is released.
+		/// Drops the document reference; a record that made a GDI+ object disposes it as well.
 		/// </summary>
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			m_Document = null;
 		}
@@ -236,7 +236,7 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 		public uint iType;
 		public uint nCount;
 		public uint nRgnSize;
-		public uint rcBound;
+		public RECTL rcBound;
 	}
 
 	[System.ComponentModel.EditorBrowsable( System.ComponentModel.EditorBrowsableState.Never )]
@@ -286,7 +286,7 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 			m_lfFaceName = System.Text.Encoding.Unicode.GetString( buf, pos, 64 );
 			m_lfFaceName = m_lfFaceName.Substring( 0, m_lfFaceName.IndexOf( '\0' ) );
 
-			rt = 72;
+			rt = 64;
 			ret += rt;
 
 			return ret;
@@ -345,9 +345,9 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 
 			m_strText = System.Text.Encoding.Unicode.GetString( buf, pos, nChars * 2 );
 
-			// Two bytes past the text are skipped before the spacing values; with nChars 5 that is
-			// 12 bytes, then 20 bytes of Dxs, one 4-byte value per character.
-			rt = nChars * 2 + 2;
+			// The text is padded to a multiple of four bytes before the spacing values; with nChars
+			// 5 that is 12 bytes, then 20 bytes of Dxs, one 4-byte value per character.
+			rt = ( nChars * 2 + 3 ) & ~3;
 			pos += rt;
 			ret += rt;
 
@@ -765,8 +765,10 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 		{
 			if( m_Font == null )
 			{
-				// The height's sign is dropped, so -16 and 16 both give a 16 pixel font.
+				// The height's sign is dropped, so -16 and 16 both give a 16 pixel font; 0 asks for
+				// the default font's height.
 				float sz = Math.Abs(elfw.lfHeight);
+				if( sz == 0 ) sz = SystemFonts.DefaultFont.Height;
 				FontStyle style = FontStyle.Regular;
 				if( elfw.lfItalic != 0 ) style |= FontStyle.Italic;
 				if( elfw.lfStrikeOut != 0 ) style |= FontStyle.Strikeout;
@@ -780,6 +782,14 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 					GraphicsUnit.Pixel,
 					elfw.lfCharSet );
 			}
+		}
+
+		public override void Dispose()
+		{
+			if( m_Font != null )
+				m_Font.Dispose();
+			m_Font = null;
+			base.Dispose();
 		}
 
 	}
