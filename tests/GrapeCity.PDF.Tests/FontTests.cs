@@ -22,7 +22,7 @@ public class FontTests
 	{
 		FontReader reader = Load("DejaVu Sans");
 		Assert.Equal("DejaVuSans", reader.AsciiName);
-		Assert.Equal(2048, reader.head.unitsPerE);
+		Assert.Equal(2048, reader.head.unitsPerEm);
 		Assert.Contains(1252, reader.CodePage);
 		Assert.Equal(36, reader.cmap.GetGlyphIndex('A'));
 		Assert.Equal(1401, reader.hmtx.GetWidth(36));

@@ -16,7 +16,7 @@ namespace GrapeCity.PDF.Font
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class HeadTable
 	{
-		public int unitsPerE;
+		public int unitsPerEm;
 		public int xMin;
 		public int yMin;
 		public int xMax;
@@ -202,7 +202,7 @@ namespace GrapeCity.PDF.Font
 			if (b != null)
 			{
 				head = new HeadTable();
-				head.unitsPerE = U16(b, 18);
+				head.unitsPerEm = U16(b, 18);
 				head.xMin = S16(b, 36);
 				head.yMin = S16(b, 38);
 				head.xMax = S16(b, 40);

@@ -81,7 +81,7 @@ namespace GrapeCity.PDF.Objects
 				this.Dictionary["CIDSystemInfo"] = cidSystemInfo;
 				// The default width is the widest advance in the font, scaled to 1000 units per
 				// em.
-				this.Dictionary["DW"] = m_FontReader.hhea.advanceWidthMax * 1000 / m_FontReader.head.unitsPerE;
+				this.Dictionary["DW"] = m_FontReader.hhea.advanceWidthMax * 1000 / m_FontReader.head.unitsPerEm;
 
 				this.Dictionary["FontDescriptor"] = new ReferenceObject(m_FontDescriptor);
 			}
@@ -105,7 +105,7 @@ namespace GrapeCity.PDF.Objects
 				int dw = (int)this.Dictionary["DW"];
 				HmtxTable hmtx = m_FontReader.hmtx;
                 CmapTable cmap = m_FontReader.cmap;
-                int unitsPer = m_FontReader.head.unitsPerE;
+                int unitsPer = m_FontReader.head.unitsPerEm;
 
 				System.Text.StringBuilder sb = new System.Text.StringBuilder();
 				sb.Append('[');
@@ -169,7 +169,7 @@ namespace GrapeCity.PDF.Objects
 			{
 				m_FontReader = fontReader;
 
-				int unitsPer = m_FontReader.head.unitsPerE;
+				int unitsPer = m_FontReader.head.unitsPerEm;
 				HeadTable head = m_FontReader.head;
 
 				this.Dictionary = new DictionaryObject();
@@ -414,8 +414,8 @@ namespace GrapeCity.PDF.Objects
 			m_Embed = m_Embed == true ? m_Embed : embed;
 
             m_FontReader.Load();
-			m_BaseLine = (int)m_FontReader.hhea.ascent * 1000 / m_FontReader.head.unitsPerE;
-			m_Descent = (int)m_FontReader.hhea.descent * 1000 / m_FontReader.head.unitsPerE;
+			m_BaseLine = (int)m_FontReader.hhea.ascent * 1000 / m_FontReader.head.unitsPerEm;
+			m_Descent = (int)m_FontReader.hhea.descent * 1000 / m_FontReader.head.unitsPerEm;
 			m_CIDFontType2 = new CIDFontType2Object(
 				m_FontReader,
 				m_PDFObjectCollection,
@@ -517,9 +517,9 @@ namespace GrapeCity.PDF.Objects
 				object[] widths = new object[maxChar - minChar + 1];
 				HmtxTable hmtx = m_FontReader.hmtx;
 				CmapTable cmap = m_FontReader.cmap;
-				int unitsPer = m_FontReader.head.unitsPerE;
+				int unitsPer = m_FontReader.head.unitsPerEm;
 
-                int maxWidth = (int)m_FontReader.hhea.advanceWidthMax * 1000 / m_FontReader.head.unitsPerE;
+                int maxWidth = (int)m_FontReader.hhea.advanceWidthMax * 1000 / m_FontReader.head.unitsPerEm;
 
 				int ri=0;
 				for(char c = minChar; c <= maxChar; c ++)
@@ -852,7 +852,7 @@ namespace GrapeCity.PDF.Objects
 					if(gidxwidth < 0)
 						gidxwidth = preFont.m_FontReader.hhea.advanceWidthMax;
 					// Width in 1/1000 em; a missing advance uses the font's widest.
-					gidxwidth = gidxwidth * 1000 / preFont.m_FontReader.head.unitsPerE;
+					gidxwidth = gidxwidth * 1000 / preFont.m_FontReader.head.unitsPerEm;
 					width += gidxwidth;
 					if(preFont.IsStandardFont)
 					{
