@@ -467,27 +467,27 @@ namespace GrapeCity.PDF.Objects
 			if(!m_Embed)
 			{
 				// Without embedding, the first matching ordering bit picks the predefined CMap and
-				// narrows CurrebtOrdering to that single ordering, in the order Japan1, GB1, CNS1,
+				// narrows CurrentOrdering to that single ordering, in the order Japan1, GB1, CNS1,
 				// Korea1.
-				if((this.CurrebtOrdering & AdobeCmap.OrderingType.Japan1) != 0)
+				if((this.CurrentOrdering & AdobeCmap.OrderingType.Japan1) != 0)
 				{
                     this.Dictionary["Encoding"] = "/UniJIS-UCS2-H";
-					this.CurrebtOrdering = AdobeCmap.OrderingType.Japan1;
+					this.CurrentOrdering = AdobeCmap.OrderingType.Japan1;
 				}
-				else if((this.CurrebtOrdering & AdobeCmap.OrderingType.GB1) != 0)
+				else if((this.CurrentOrdering & AdobeCmap.OrderingType.GB1) != 0)
 				{
                     this.Dictionary["Encoding"] = "/UniGB-UCS2-H";
-					this.CurrebtOrdering = AdobeCmap.OrderingType.GB1;
+					this.CurrentOrdering = AdobeCmap.OrderingType.GB1;
 				}
-				else if((this.CurrebtOrdering & AdobeCmap.OrderingType.CNS1) != 0)
+				else if((this.CurrentOrdering & AdobeCmap.OrderingType.CNS1) != 0)
 				{
                     this.Dictionary["Encoding"] = "/UniCNS-UCS2-H";
-					this.CurrebtOrdering = AdobeCmap.OrderingType.CNS1;
+					this.CurrentOrdering = AdobeCmap.OrderingType.CNS1;
 				}
-				else if((this.CurrebtOrdering & AdobeCmap.OrderingType.Korea1) != 0)
+				else if((this.CurrentOrdering & AdobeCmap.OrderingType.Korea1) != 0)
 				{
                     this.Dictionary["Encoding"] = "/UniKS-UCS2-H";
-					this.CurrebtOrdering = AdobeCmap.OrderingType.Korea1;
+					this.CurrentOrdering = AdobeCmap.OrderingType.Korea1;
 				}
 				else
 				{
@@ -539,7 +539,7 @@ namespace GrapeCity.PDF.Objects
 				if (m_Embed)
                     m_CIDFontType2.SetOrdering("Identity");
                 else
-                    m_CIDFontType2.SetOrdering(CurrebtOrdering.ToString());
+                    m_CIDFontType2.SetOrdering(CurrentOrdering.ToString());
                 
                 // 重複コード削除...
                 Hashtable ht = new Hashtable();
@@ -575,7 +575,7 @@ namespace GrapeCity.PDF.Objects
 				if(m_Embed)
 					m_ToUnicode.Commit(keys, glyphIdxs);
 				// An embedded font's codes are its CIDs (Identity), whatever its ordering.
-				m_CIDFontType2.Commit(keys, glyphIdxs, m_Embed ? (OrderingType)0 : CurrebtOrdering);
+				m_CIDFontType2.Commit(keys, glyphIdxs, m_Embed ? (OrderingType)0 : CurrentOrdering);
 			}
 		}
 		#endregion
@@ -781,7 +781,7 @@ namespace GrapeCity.PDF.Objects
 							m_UseFonts.Add(utf32, f);
                             preFont = f;
 						}else{
-							if(f.CurrebtOrdering == 0) {
+							if(f.CurrentOrdering == 0) {
 								// A substitute ordering is refused for a font whose ordering is
 								// not set yet, and the next font is tried.
 								if((tmpType & AdobeCmap.OrderingType.Mask_Substitute) != 0){
@@ -796,7 +796,7 @@ namespace GrapeCity.PDF.Objects
 									f.m_StandardFont = true;
 									tmpType = AdobeCmap.OrderingType.Ascii;
 								}
-								f.CurrebtOrdering = tmpType;
+								f.CurrentOrdering = tmpType;
                             }
 
                             f.SetFontData();
@@ -817,7 +817,7 @@ namespace GrapeCity.PDF.Objects
                             for (; i < linkFonts.Count && (((FontObject)linkFonts[i]).FontName != fontName || !((FontObject)linkFonts[i]).Embed); i++) ;
                             if (i >= linkFonts.Count) {
                                 FontObject f = res.ResourceManager.GetFontObject(fontName, true, this);
-                                f.CurrebtOrdering = ordering;
+                                f.CurrentOrdering = ordering;
                                 linkFonts.Add(f);
                                 f.LoadFontData(true);
                                 f.SetFontData();
@@ -983,7 +983,7 @@ namespace GrapeCity.PDF.Objects
 		#endregion
 
 		#region Member
-		public OrderingType CurrebtOrdering;
+		public OrderingType CurrentOrdering;
 		private PDFObjectCollection m_PDFObjectCollection;
 		private bool m_LoadDataLock;
 		private bool m_SetDataLock;
