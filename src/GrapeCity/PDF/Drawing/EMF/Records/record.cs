@@ -223,8 +223,8 @@ namespace GrapeCity.PDF.Drawing.EMF.Records
 	{
 		public float eM11;
 		public float eM12;
-		public float M21;
-		public float M22;
+		public float eM21;
+		public float eM22;
 		public float eDx;
 		public float eDy;
 	}
