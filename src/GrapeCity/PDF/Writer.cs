@@ -177,15 +177,15 @@ namespace GrapeCity.PDF
 			b = Encoding.ASCII.GetBytes(sb.ToString());
 			this.m_Stream.Write(b,0,b.Length);
 
-			PDFObject arr = this.m_Document.Objects.FindObject(typeof(RootObject));
+			PDFObject root = this.m_Document.Objects.FindObject(typeof(RootObject));
 			sb = new StringBuilder();
 			// /Size is one more than the object count because object 0 is the free entry and is
 			// not in Objects.
-			sb.Append("trailer\r\n<<\r\n/Size "+ (this.m_Document.Objects.Count + 1) + "\r\n/Root " + arr.Number +  " 0 R\r\n");
-			PDFObject tmp = this.m_Document.Objects.FindObject( typeof(InfoObject) );
-			if ( tmp != null )
+			sb.Append("trailer\r\n<<\r\n/Size "+ (this.m_Document.Objects.Count + 1) + "\r\n/Root " + root.Number +  " 0 R\r\n");
+			PDFObject info = this.m_Document.Objects.FindObject( typeof(InfoObject) );
+			if ( info != null )
 			{
-				sb.Append("/Info " + tmp.Number + " 0 R\r\n");
+				sb.Append("/Info " + info.Number + " 0 R\r\n");
 			}
 			if ( sec != null )
 			{
@@ -336,11 +336,11 @@ namespace GrapeCity.PDF
 			private void BuildByArray(ArrayObject obj)
 			{
 				bool first = true;
-				foreach ( object tmp in obj.Values )
+				foreach ( object item in obj.Values )
 				{
 					this.Write(first ? "[" : " ");
 					first = false;
-					this.BuildByObject(tmp);
+					this.BuildByObject(item);
 				}
 				this.Write(first ? "[]" : "]");
 			}
@@ -353,10 +353,10 @@ namespace GrapeCity.PDF
 				this.Write("<<");
 				foreach ( string key in obj.Keys )
 				{
-					object tmp = obj[key];
+					object value = obj[key];
 					// A null value writes the key with no trailing space and no value.
-					this.Write("\r\n/" + key + (tmp == null ? "" : " "));
-					this.BuildByObject(tmp);
+					this.Write("\r\n/" + key + (value == null ? "" : " "));
+					this.BuildByObject(value);
 				}
 				this.Write("\r\n>>");
 			}

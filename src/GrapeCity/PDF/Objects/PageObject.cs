@@ -41,13 +41,13 @@ namespace GrapeCity.PDF.Objects
             }
             set
             {
-                ArrayObject _value = (ArrayObject)Dictionary["MediaBox"];
-                if (_value == null)
+                ArrayObject size = (ArrayObject)Dictionary["MediaBox"];
+                if (size == null)
                 {
-                    Dictionary["MediaBox"] = _value = new ArrayObject(0.0F, 0.0F, 0.0F, 0.0F);
+                    Dictionary["MediaBox"] = size = new ArrayObject(0.0F, 0.0F, 0.0F, 0.0F);
                 }
-                _value.Values[2] = value.Width;
-                _value.Values[3] = value.Height;
+                size.Values[2] = value.Width;
+                size.Values[3] = value.Height;
             }
         }
 
