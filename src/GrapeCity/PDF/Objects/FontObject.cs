@@ -411,11 +411,11 @@ namespace GrapeCity.PDF.Objects
 			m_LoadDataLock = true;
 
 			// Once embedding is on it stays on; a later call with false cannot turn it off.
-			m_Embed = m_Embed == true ? m_Embed : embed;
+			m_Embed = m_Embed || embed;
 
             m_FontReader.Load();
-			m_BaseLine = (int)m_FontReader.hhea.ascent * 1000 / m_FontReader.head.unitsPerEm;
-			m_Descent = (int)m_FontReader.hhea.descent * 1000 / m_FontReader.head.unitsPerEm;
+			m_BaseLine = m_FontReader.hhea.ascent * 1000 / m_FontReader.head.unitsPerEm;
+			m_Descent = m_FontReader.hhea.descent * 1000 / m_FontReader.head.unitsPerEm;
 			m_CIDFontType2 = new CIDFontType2Object(
 				m_FontReader,
 				m_PDFObjectCollection,
@@ -519,7 +519,7 @@ namespace GrapeCity.PDF.Objects
 				CmapTable cmap = m_FontReader.cmap;
 				int unitsPer = m_FontReader.head.unitsPerEm;
 
-                int maxWidth = (int)m_FontReader.hhea.advanceWidthMax * 1000 / m_FontReader.head.unitsPerEm;
+                int maxWidth = m_FontReader.hhea.advanceWidthMax * 1000 / m_FontReader.head.unitsPerEm;
 
 				int ri=0;
 				for(char c = minChar; c <= maxChar; c ++)
@@ -550,7 +550,7 @@ namespace GrapeCity.PDF.Objects
                     int val = (int)((uint)m_UseChars[key] >> 16);
                     object o = ht[val];
                     if (o != null) {
-                        m_UseChars.Remove((uint)o);
+                        m_UseChars.Remove(o);
                         ht[val] = key;
                     } else {
                         ht.Add(val, key);
@@ -892,7 +892,7 @@ namespace GrapeCity.PDF.Objects
 				if(FontReader.GetFilename(m_FontName + ":LINK") != null)
                     al.Add(res.GetFontObject(m_FontName + ":LINK", true, this));
                 if (FontReader.GetFilename("SystemDefault:LINK") != null)
-                    al.Add(res.GetFontObject("SystemDefault:LINK", true)); ;
+                    al.Add(res.GetFontObject("SystemDefault:LINK", true));
                 m_LinkFonts = (FontObject[])al.ToArray(typeof(FontObject));
 			}
 			return m_LinkFonts;

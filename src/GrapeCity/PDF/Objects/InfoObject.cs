@@ -51,7 +51,7 @@ namespace GrapeCity.PDF.Objects
 
         public DateTime CreationDate
         {
-            get { return (DateTime)m_CreationDate; }
+            get { return m_CreationDate; }
             set
             {
                 m_CreationDate = value;

@@ -78,7 +78,7 @@ namespace GrapeCity.PDF.Objects
 			if(this.Number == 0)
 				return "";
 			else
-				return this.Number + " " + "0" + " " + "obj";
+				return this.Number + " 0 obj";
 		}
 
 		/// <summary>

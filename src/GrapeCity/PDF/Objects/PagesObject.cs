@@ -25,7 +25,7 @@ namespace GrapeCity.PDF.Objects
             Dictionary["Count"] = 0;
             Dictionary["Kids"] = m_Pages;
             // Default A4
-            Dictionary["MediaBox"] = new ArrayObject((float)0.0, (float)0.0, (float)595.0, (float)842.0);
+            Dictionary["MediaBox"] = new ArrayObject(0.0F, 0.0F, 595.0F, 842.0F);
             Dictionary["Rotate"] = 0;
         }
         public override string ToString()

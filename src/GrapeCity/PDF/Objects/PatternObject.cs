@@ -42,9 +42,9 @@ namespace GrapeCity.PDF.Objects
             DictionaryObject xobject = new DictionaryObject();
             ArrayObject boundingBox = new ArrayObject(0, 0, brushImage.Width, brushImage.Height);
             Dictionary["Type"] = "/Pattern";
-            Dictionary["PatternType"] = (object)1;
-            Dictionary["PaintType"] = (object)1;
-            Dictionary["TilingType"] = (object)2;
+            Dictionary["PatternType"] = 1;
+            Dictionary["PaintType"] = 1;
+            Dictionary["TilingType"] = 2;
             Dictionary["Matrix"] = matrix;
 
             xobject[brushImage.Name] = new ReferenceObject(brushImage);
@@ -52,8 +52,8 @@ namespace GrapeCity.PDF.Objects
             resources["XObject"] = xobject;
             Dictionary["Resources"] = resources;
 
-            Dictionary["XStep"] = (object)brushImage.Width;
-            Dictionary["YStep"] = (object)brushImage.Height;
+            Dictionary["XStep"] = brushImage.Width;
+            Dictionary["YStep"] = brushImage.Height;
             Dictionary["BBox"] = boundingBox;
             string draw = string.Format("q {0} {1} {2} {3} {4} {5} cm /{6} Do Q",
                 brushImage.Width, 0,

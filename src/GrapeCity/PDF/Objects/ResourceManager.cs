@@ -181,8 +181,7 @@ namespace GrapeCity.PDF.Objects
                     return;
                 }
                 m_EmbedFonts = new Hashtable();
-                string[] fontnames = value;
-                foreach (string font in fontnames)
+                foreach (string font in value)
                 {
                     if (font == "*")
                     {

@@ -90,7 +90,7 @@ namespace GrapeCity.PDF.Objects
             {
                 return (m_OwnerPassword != "" || m_UserPassword != ""
                     || !m_PermissionPrint || !m_PermissionContentEdit || !m_PermissionContentCopy
-                    || !m_PermissionAnnotationsEdit ? true : false);
+                    || !m_PermissionAnnotationsEdit);
             }
         }
 
@@ -168,7 +168,7 @@ namespace GrapeCity.PDF.Objects
             digest.AddRange(Field);
 
             // copy hash
-            byte[] hash = (byte[])m_md5.ComputeHash((byte[])digest.ToArray(typeof(byte)));
+            byte[] hash = m_md5.ComputeHash((byte[])digest.ToArray(typeof(byte)));
             Array.Copy(hash, m_EncryptionKey, m_EncryptionKey.Length);
 
             // data spec

@@ -115,7 +115,7 @@ namespace GrapeCity.PDF.Drawing.EMF
 							{
 								overflow ++;
 							}
-							list.Add(new Point((int)p.x , (int)p.y));
+							list.Add(new Point(p.x , p.y));
 						}
 						// A polygon is dropped only when every one of its points lies outside the
 						// scaled bounds; a polygon with at least one inside point is kept whole.
@@ -145,7 +145,7 @@ namespace GrapeCity.PDF.Drawing.EMF
 							for(int j=0; j<max; ++j)
 							{
 								Records.POINTS p = pg.apts[count++];
-								list.Add(new Point((int)p.x , (int)p.y));
+								list.Add(new Point(p.x , p.y));
 							}
 							path.Add(OptimizePoints(list));
 						}
