@@ -13,4 +13,4 @@ internal class PDFAssembly
     public const string Copyright = "Copyright (c) 2008-2013 GrapeCity inc.";
     public const string Version = "7.0.2014.0423";
     public const string FileVersion = "7.0.2014.0423";
-};
+}

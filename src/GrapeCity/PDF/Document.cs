@@ -105,7 +105,7 @@ namespace GrapeCity.PDF
 		}
 
 		/// <summary>
-		/// Resource managere
+		/// Resource manager
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public ResourceManager Resources
